@@ -6,13 +6,14 @@ using Newtonsoft.Json;
 using System.Threading;
 using System.Data.Entity;
 using System.Linq;
+using System.Configuration;
 
 namespace LBSQQGetAreas
 {
     class Program
     {
         private static string Key = "YOUR_MAP_SERVICE_KEY";
-        private static string ApiUrl = "https://apis.map.qq.com/ws/district/v1/getchildren?id={0}&key={1}";
+        private static string ApiUrl = ConfigurationManager.AppSettings["ApiHost"] + "/ws/district/v1/getchildren?id={0}&key={1}";
 
         static void Main(string[] args)
         {
@@ -20,7 +21,7 @@ namespace LBSQQGetAreas
             List<Areas> areasList = new List<Areas>();
 
             // 获取省
-            Task<string> taskReq = httpClient.GetStringAsync(string.Format("https://apis.map.qq.com/ws/district/v1/getchildren?key={0}", Key));
+            Task<string> taskReq = httpClient.GetStringAsync(string.Format(ConfigurationManager.AppSettings["ApiHost"] + "/ws/district/v1/getchildren?key={0}", Key));
             string strResp = taskReq.Result;
             Resp provinceResp = JsonConvert.DeserializeObject<Resp>(strResp);
             if (provinceResp.status == "0")
