@@ -219,7 +219,7 @@ namespace LBSQQGetAreas
                                                 ParentPath = areasDistrict.ParentPath + "," + street.id,
                                                 Province = areasProvince.Name,
                                                 City = areasCity.Name,
-                                                District = street.fullname,
+                                                District = areasDistrict.Name,
                                                 ProvinceShortName = areasProvince.ShortName,
                                                 CityShortName = areasCity.ShortName,
                                                 DistrictShortName = areasDistrict.ShortName,
